@@ -34,7 +34,7 @@ namespace CyriZo
         	// The log path is built from the poll ID plus, when AEQP_LogSiteCollection is "1", the
         	// site collection's server-relative URL with "/" turned into "-", so each site
         	// collection gets its own file (e.g. "/sites/hr" gives "-sites-hr").
-        	string sLOG_FILE = System.Web.HttpContext.Current.Server.MapPath("~\\_layouts") + "\\AESurveyLog" + ((AESurvey)this.WebPartToEdit).PollID + sLogFilename + ".csv";
+        	string sLOG_FILE = System.Web.HttpContext.Current.Server.MapPath("~/_layouts") + "/AESurveyLog" + ((AESurvey)this.WebPartToEdit).PollID + sLogFilename + ".csv";
 
             if (System.IO.File.Exists(sLOG_FILE))
             {
