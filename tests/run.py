@@ -57,9 +57,11 @@ def defaults(page):
           "Poll held: Best weekday" in page and '<option selected="selected" value="Best weekday">' in page)
 
     write("_layouts/AESurveyLog1.csv", "poll,vote\n")
-    link = re.search(r"href='/(_layouts/AESurveyLog1\.csv\?c=\d+)' target=_blank>Open Log File", get())
-    check("log link only when the log exists", "Open Log File" not in page and link and get(link.group(1)) == "poll,vote\n")
-    os.remove(os.path.join(EXAMPLE, "_layouts/AESurveyLog1.csv"))
+    try:
+        link = re.search(r"href='/(_layouts/AESurveyLog1\.csv\?c=\d+)' target=_blank>Open Log File", get())
+        check("log link only when the log exists", "Open Log File" not in page and link and get(link.group(1)) == "poll,vote\n")
+    finally:
+        os.remove(os.path.join(EXAMPLE, "_layouts/AESurveyLog1.csv"))
 
     page = submit(page, "Nothing")
     check("missing list shows the message, AEtrace=1 the error text",
