@@ -59,10 +59,10 @@ namespace CyriZo
             pollCombo.Attributes.Add("style", "margin-bottom:6px");
             pollCombo.Width = new Unit("176px", CultureInfo.InvariantCulture);
             // Fill in the pollCombo with the poll titles...
+            SPSite spSite = null;
+            SPWeb webSite = null;
             try
             {
-                SPSite spSite = null;
-                SPWeb webSite = null;
                 string sCompleteListName = ((AESurvey)this.WebPartToEdit).ListName;
                 bool bWebSiteWide = false;
                 // A "/scope=site" suffix means the list is read from the current web instead of
@@ -120,6 +120,11 @@ namespace CyriZo
                 this.Controls.Add(new LiteralControl("<br/><font color=red><b>'QuickPolls'</b> List not found!</font>"));
                 if (bTrace) this.Controls.Add(new LiteralControl("<br/>" + AESurvey.rootURL + ":" + ex.Message));
             }
+            finally
+            {
+                // A site opened from the root URL is this part's own, so it is released here.
+                if (!string.IsNullOrEmpty(AESurvey.rootURL)) { webSite?.Dispose(); spSite?.Dispose(); }
+            }
 
             base.CreateChildControls();
 
@@ -130,9 +135,10 @@ namespace CyriZo
         public override void SyncChanges()
         {
             EnsureChildControls();
-            // Setting a value that is not among the items can throw, for example when the saved
-            // poll was removed from the list.
-            pollCombo.SelectedValue = ((AESurvey)this.WebPartToEdit).PollName;
+            // A saved poll that is not among the items, for example one removed from the list, is
+            // left unselected, as setting it would throw.
+            if (pollCombo.Items.FindByValue(((AESurvey)this.WebPartToEdit).PollName) != null)
+                pollCombo.SelectedValue = ((AESurvey)this.WebPartToEdit).PollName;
         }
 
         // ApplyChanges returns settings back to Survey Web Part...

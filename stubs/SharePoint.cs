@@ -37,11 +37,13 @@ namespace Microsoft.SharePoint
         public string ServerRelativeUrl { get; private set; }
         public SPWeb RootWeb { get; private set; }
         public SPWeb OpenWeb() { return RootWeb; }
+        public void Dispose() { }
     }
 
     public class SPWeb
     {
         public SPListCollection Lists { get; } = new SPListCollection();
+        public void Dispose() { }
     }
 
     public class SPListCollection : List<SPList>
