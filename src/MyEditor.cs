@@ -27,9 +27,7 @@ namespace CyriZo
             string sLogFilename = "";
             if (bLogSiteCollection)
             {
-                SPSite site = SPContext.Current.Site;
-                string siteServerRelativeUrl = site.ServerRelativeUrl;
-            	sLogFilename = siteServerRelativeUrl.Replace("/", "-");
+            	sLogFilename = SPContext.Current.Site.ServerRelativeUrl.Replace("/", "-");
             }
         	// The log path is built from the poll ID plus, when AEQP_LogSiteCollection is "1", the
         	// site collection's server-relative URL with "/" turned into "-", so each site
