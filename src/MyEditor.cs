@@ -82,13 +82,11 @@ namespace CyriZo
 	            }
                 string sListName = sCompleteListName;
 
-                int term;
                 // Anything from the first ":" on is dropped, so only the part before it is used to
                 // look up the list.
                 if (sListName.Contains(":"))
                 {
-                  term = sListName.IndexOf(":");
-                  sListName = sListName.Substring(0, term);
+                  sListName = sListName.Substring(0, sListName.IndexOf(":"));
                 }
 
                 SPList list = webSite.Lists[sListName];
